@@ -19,8 +19,8 @@ public class FaceCollisionController : MonoBehaviour {
     }
 
     /// <summary>
-    /// typeObject 0 and 2 both read square faces and 1 reads pentagon faces; any other value leaves
-    /// the scripts null and returns.
+    /// typeObject 0 reads square faces, 1 pentagon faces and 2 triangle faces; any other value
+    /// leaves the scripts null and returns.
     /// </summary>
     public void CheckCollision (GameObject related, float angle, int typeObject, Collider other, Collider that, float degreeRotation, string tag) {
         AttributesFigures Script1 = null;
@@ -32,8 +32,8 @@ public class FaceCollisionController : MonoBehaviour {
             Script1 = (AttributesPentagon)other.GetComponent (typeof(AttributesPentagon));
             Script2 = (AttributesPentagon)that.GetComponent (typeof(AttributesPentagon));
         } else if (typeObject == 2) {
-            Script1 = (AttributesSquare)other.GetComponent (typeof(AttributesSquare));
-            Script2 = (AttributesSquare)that.GetComponent (typeof(AttributesSquare));
+            Script1 = (AttributesTriangle)other.GetComponent (typeof(AttributesTriangle));
+            Script2 = (AttributesTriangle)that.GetComponent (typeof(AttributesTriangle));
         } else {
         }
 
@@ -82,7 +82,7 @@ public class FaceCollisionController : MonoBehaviour {
                     // and 100 gives 80, which becomes 90 - 80 = 10.
                     float angleDiff = Mathf.Abs (Vector3.Angle (script2.transform.forward, other.transform.forward) - 180f) % degreeRotation;
                     if (angleDiff > degreeRotation / 2f) {
-                        angleDiff = 90f - angleDiff;
+                        angleDiff = degreeRotation - angleDiff;
                     }
                     if (Mathf.Abs (angleDiff) < angle) {
                         Vector3 vecFather = script2.transform.position - script2.transform.parent.position;

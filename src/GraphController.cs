@@ -292,8 +292,7 @@ public class GraphController : MonoBehaviour
 
         if (correct)
         {
-            // correct is reset so that it reports whether at least one combined mapping held. Each
-            // candidate overwrites it, so it ends as the result of the last candidate only.
+            // correct is reset so that it reports whether at least one combined mapping held.
             correct = false;
             int[] keys;
             foreach (Dictionary<int, int> map in mainParent.map)
@@ -321,9 +320,9 @@ public class GraphController : MonoBehaviour
                         {
                             // Every nested object under aux's parent must also find an optional
                             // merge before the combined mapping is kept.
-                            correct = checkAdditionalsMerges(dict, parent2, mainParent);
-                            if (correct)
+                            if (checkAdditionalsMerges(dict, parent2, mainParent))
                             {
+                                correct = true;
                                 validMappings.Add(dict);
                             }
                         }
@@ -678,7 +677,7 @@ public class GraphController : MonoBehaviour
         }
         else
         {
-            GameObject finishP = GameObject.FindGameObjectWithTag("FinishPanel");
+            GameObject finishP = sc.finishPanel;
             sc.fail.gameObject.SetActive(true);
             sc.retry.interactable = true;
             finishP.SetActive(true);

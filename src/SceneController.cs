@@ -698,9 +698,14 @@ public class SceneController : MonoBehaviour {
         }
     }
 
-    public void undoPaintSelectedObject(Transform obj, int pos)
+    /// <summary>
+    /// Gives each node the colour at its place in the depth-first order getSelectedColors used, and
+    /// returns the place after its subtree.
+    /// </summary>
+    public int undoPaintSelectedObject(Transform obj, int pos)
     {
         Material mat;
+        int next = pos + 1;
         foreach (Transform child in obj)
         {
             if (child.tag != "Object3D")
@@ -710,11 +715,10 @@ public class SceneController : MonoBehaviour {
             }
             else
             {
-                // pos+1 follows only nesting depth, not the order getSelectedColors used, so it
-                // lines up with previousColors only for simple chains of nesting.
-                undoPaintSelectedObject(child, pos+1);
+                next = undoPaintSelectedObject(child, next);
             }
         }
+        return next;
     }
 
     IEnumerator saveImage(Button b, GameObject objectCreated)
@@ -920,12 +924,15 @@ public class SceneController : MonoBehaviour {
         {
             return;
         }
-        // Every object in play, nested ones included, is counted and destroyed; a nested child is
-        // counted both alone and inside its parent.
+        // Every object in play, nested ones included, is destroyed; only roots are counted, since a
+        // root's count already holds its nested children.
         foreach (GameObject obj in objects)
         {
-            List<int> listNewObjects = calculateNumObjects2(obj.transform);
-            concatenateList(listOldObjects, listNewObjects);
+            if (obj.transform.parent == null)
+            {
+                List<int> listNewObjects = calculateNumObjects2(obj.transform);
+                concatenateList(listOldObjects, listNewObjects);
+            }
             Destroy(obj);
         }
         List<int> changedValues = getAndSetNumBasicObjects(listOldObjects, 1);

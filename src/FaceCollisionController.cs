@@ -19,20 +19,21 @@ public class FaceCollisionController : MonoBehaviour {
     }
 
     /// <summary>
-    /// typeObject 0 reads square faces, 1 pentagon faces and 2 triangle faces; any other value
-    /// leaves the scripts null and returns.
+    /// typeObject 0 reads this face as a square, 1 as a pentagon and 2 as a triangle, and the other
+    /// face as any kind, so faces of different kinds reach the check; any other value leaves the
+    /// scripts null and returns.
     /// </summary>
     public void CheckCollision (GameObject related, float angle, int typeObject, Collider other, Collider that, float degreeRotation, string tag) {
         AttributesFigures Script1 = null;
         AttributesFigures Script2 = null;
         if (typeObject == 0) {
-            Script1 = (AttributesSquare)other.GetComponent (typeof(AttributesSquare));
+            Script1 = (AttributesFigures)other.GetComponent (typeof(AttributesFigures));
             Script2 = (AttributesSquare)that.GetComponent (typeof(AttributesSquare));
         } else if (typeObject == 1) {
-            Script1 = (AttributesPentagon)other.GetComponent (typeof(AttributesPentagon));
+            Script1 = (AttributesFigures)other.GetComponent (typeof(AttributesFigures));
             Script2 = (AttributesPentagon)that.GetComponent (typeof(AttributesPentagon));
         } else if (typeObject == 2) {
-            Script1 = (AttributesTriangle)other.GetComponent (typeof(AttributesTriangle));
+            Script1 = (AttributesFigures)other.GetComponent (typeof(AttributesFigures));
             Script2 = (AttributesTriangle)that.GetComponent (typeof(AttributesTriangle));
         } else {
         }

@@ -14,6 +14,8 @@ static class Play
     public static GameScene Start(string reward)
     {
         GameScene s = GameScene.Build(reward);
+        SceneController.ran = new System.Random(7);
+        UnityEngine.Random.InitState(7);
         Host.Frame();
         return s;
     }
@@ -47,24 +49,38 @@ static class Play
         ClickAt(s.ClickPoint(piece));
     }
 
-    /// <summary>
-    /// Grabs the piece (its root follows), moves the mouse so that its root would stand at "to" in
-    /// the plane the camera sees, and lets go.
-    /// </summary>
-    public static void Drag(GameScene s, GameObject piece, Vector3 to)
+    /// <summary>Presses on the piece, which selects and grabs it (its root follows the mouse).</summary>
+    public static void Grab(GameScene s, GameObject piece)
     {
-        Camera cam = s.mainCamera;
-        Transform root = MovementController.GetParent(piece.transform);
         Input.mousePosition = s.ClickPoint(piece);
         Input.SetMouseButton(0, true);
         Host.Frame();
+    }
+
+    /// <summary>Moves the mouse so that the grabbed root would stand at "to" in the plane the camera sees.</summary>
+    public static void MoveTo(GameScene s, GameObject piece, Vector3 to)
+    {
+        Camera cam = s.mainCamera;
+        Transform root = MovementController.GetParent(piece.transform);
         to = to + cam.transform.forward * Vector3.Dot(root.position - to, cam.transform.forward);
         Vector3 aim = cam.WorldToScreenPoint(to - s.mc.offset);
         Input.mousePosition = new Vector3(aim.x, aim.y, 0);
         Host.Frame();
+    }
+
+    /// <summary>Lets go, then waits out the double-click time.</summary>
+    public static void Release()
+    {
         Input.SetMouseButton(0, false);
         Host.Frame();
         Host.Frames(55);
+    }
+
+    public static void Drag(GameScene s, GameObject piece, Vector3 to)
+    {
+        Grab(s, piece);
+        MoveTo(s, piece, to);
+        Release();
     }
 
     /// <summary>Right-drag: turns the camera about its target by 2.4 degrees per unit of mouseX.</summary>
@@ -78,7 +94,10 @@ static class Play
         Host.Frame();
     }
 
-    /// <summary>Puts a piece's root at a point: x and y seen from the front, then z seen from the side.</summary>
+    /// <summary>
+    /// Puts a piece's root at a point: x and y seen from the front, then z seen from the side; the
+    /// camera ends in front of the piece again.
+    /// </summary>
     public static void Place(GameScene s, GameObject piece, Vector3 to)
     {
         Drag(s, piece, to);

@@ -99,32 +99,19 @@ public class JoinTests
         Assert.Empty(Host.Errors);
     }
 
-    [Fact]
-    public void JoinTheTargetDoesNotHoldFlashesRed()
+    /// <summary>
+    /// A join the target does not hold (two cubes for the house; triangle faces, which no target
+    /// joins), and faces of different kinds, flash red.
+    /// </summary>
+    [Theory]
+    [InlineData("SimpleHouse", "Cube", "Cube")]
+    [InlineData("Default", "TriangularPrism", "TriangularPrism")]
+    [InlineData("Default", "Cube", "TriangularPrism")]
+    public void RefusedContactsFlashRed(string reward, string standing, string brought)
     {
-        GameScene s = Play.Start("SimpleHouse");
-        GameObject a = Play.Take(s, "Cube");
-        GameObject b = Play.Take(s, "Cube");
-        Play.Place(s, a, P);
-        AssertFlashes(s, b, a, P + Vector3.up);
-    }
-
-    [Fact]
-    public void TriangleFacesAreCheckedToo()
-    {
-        GameScene s = Play.Start("Default");
-        GameObject a = Play.Take(s, "TriangularPrism");
-        GameObject b = Play.Take(s, "TriangularPrism");
-        Play.Place(s, a, P);
-        AssertFlashes(s, b, a, P + Vector3.up);
-    }
-
-    [Fact]
-    public void FacesOfDifferentKindsFlashRed()
-    {
-        GameScene s = Play.Start("Default");
-        GameObject a = Play.Take(s, "Cube");
-        GameObject b = Play.Take(s, "TriangularPrism");
+        GameScene s = Play.Start(reward);
+        GameObject a = Play.Take(s, standing);
+        GameObject b = Play.Take(s, brought);
         Play.Place(s, a, P);
         AssertFlashes(s, b, a, P + Vector3.up);
     }

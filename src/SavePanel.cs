@@ -54,7 +54,9 @@ public class SavePanel : MonoBehaviour {
 
             Button b = auxGO.GetComponent<Button>();
 
-            b.onClick.AddListener(() => sc.showPreviews(target));
+            // The entry keeps this target; the field changes with the next showSavePanel.
+            GameObject saved = target;
+            b.onClick.AddListener(() => sc.showPreviews(saved));
 
             Text[] z = b.GetComponentsInChildren<Text>();
             if (z.Length > 0) {

@@ -100,22 +100,6 @@ namespace UnityEngine
         }
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
-        /// <summary>A rotation whose forward is the given direction and whose up leans to the given up.</summary>
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
-        {
-            Vector3 f = forward.normalized;
-            if (f.sqrMagnitude == 0) return identity;
-            float yaw = (float)(Math.Atan2(f.x, f.z) * 180.0 / Math.PI);
-            float pitch = (float)(-Math.Asin(Math.Clamp(f.y, -1f, 1f)) * 180.0 / Math.PI);
-            Quaternion q = Euler(pitch, yaw, 0);
-            Vector3 u = up - f * Vector3.Dot(up, f);
-            if (u.sqrMagnitude < 1e-10f) return q;
-            Vector3 cur = q * Vector3.up;
-            float roll = (float)(Math.Atan2(Vector3.Dot(f, Vector3.Cross(cur, u)), Vector3.Dot(cur, u)) * 180.0 / Math.PI);
-            return AngleAxis(roll, f) * q;
-        }
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -185,7 +169,6 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Max(params float[] values)
         {

@@ -301,7 +301,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.Euler(eulers);
             rotation = relativeTo == Space.World ? q * rotation : rotation * q;
         }
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {

@@ -39,7 +39,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
         FreezePositionY = 4,
         FreezePositionZ = 8,
@@ -47,8 +46,7 @@ namespace UnityEngine
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
         FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotation = 112
     }
 
     public sealed class Rigidbody : Component
@@ -70,8 +68,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
     }
 
     public static class Physics
@@ -139,7 +135,7 @@ namespace UnityEngine
                 float t = -b - s >= 0 ? -b - s : -b + s;
                 if (t < 0 || t >= best) continue;
                 best = t;
-                hitInfo = new RaycastHit { collider = c, point = origin + d * t, distance = t };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }

@@ -37,7 +37,6 @@ namespace UnityEngine
                 ownMaterial = false;
             }
         }
-        public Material sharedMaterial { get { return m_Material; } set { material = value; } }
     }
 
     public sealed class MeshRenderer : Renderer { }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         readonly List<Action> listeners = new List<Action>();
         public void AddListener(Action call) { listeners.Add(call); }
-        public void RemoveListener(Action call) { listeners.Remove(call); }
         public void Invoke()
         {
             foreach (Action a in listeners.ToArray()) a();
@@ -20,7 +19,6 @@ namespace UnityEngine
     {
         readonly List<Action<T>> listeners = new List<Action<T>>();
         public void AddListener(Action<T> call) { listeners.Add(call); }
-        public void RemoveListener(Action<T> call) { listeners.Remove(call); }
         public void Invoke(T arg)
         {
             foreach (Action<T> a in listeners.ToArray()) a(arg);

@@ -21,9 +21,7 @@ public class CheckTests
     /// <summary>Takes a piece and brings it to the offset from P along that offset.</summary>
     static void Add(GameScene s, string piece, Vector3 at)
     {
-        GameObject o = Play.Take(s, piece);
-        Play.Place(s, o, P + at * 4);
-        Play.Drag(s, o, P + at);
+        Play.Bring(s, Play.Take(s, piece), P + at, at);
     }
 
     [Theory]

@@ -7,13 +7,6 @@ public class JoinTests
     static readonly Vector3 P = new Vector3(8, 8, -8);
     static readonly Color Selected = new Color(0, 1, 0);
 
-    /// <summary>Puts the mover 3 units off "to" along the view's plane, then drags it onto "to" in one move.</summary>
-    static void Bring(GameScene s, GameObject mover, Vector3 to, Vector3 away)
-    {
-        Play.Place(s, mover, to + away * 3);
-        Play.Drag(s, mover, to);
-    }
-
     [Theory]
     [InlineData("Default", "Cube")]
     [InlineData("Fountain", "PentagonalPrism")]
@@ -25,7 +18,7 @@ public class JoinTests
         Play.Place(s, a, P);
         // b is brought a little off the contact; the join moves it so the faces meet.
         Vector3 off = reward == "Fountain" ? new Vector3(0.15f, 1, 0) : new Vector3(1, 0.15f, 0);
-        Bring(s, b, P + off, Vector3.up);
+        Play.Bring(s, b, P + off, Vector3.up);
 
         Assert.Same(a.transform, b.transform.parent);
         Vector3 gap = b.transform.position - a.transform.position;
@@ -43,7 +36,7 @@ public class JoinTests
         GameObject b = Play.Take(s, "Cube");
         GameObject c = Play.Take(s, "Cube");
         Play.Place(s, a, P);
-        Bring(s, b, P + Vector3.right, Vector3.right);
+        Play.Bring(s, b, P + Vector3.right, Vector3.right);
         Play.Place(s, c, P + Vector3.up * 3);
         Play.Grab(s, c);
         Play.MoveTo(s, c, P + Vector3.up);
@@ -66,9 +59,9 @@ public class JoinTests
         GameObject key = Play.Take(s, "Cube");
         GameObject rightTop = Play.Take(s, "Cube");
         Play.Place(s, leftBottom, P);
-        Bring(s, leftTop, P + Vector3.up, Vector3.up);
+        Play.Bring(s, leftTop, P + Vector3.up, Vector3.up);
         Play.Place(s, key, P + new Vector3(4, 1, 0));
-        Bring(s, rightTop, P + new Vector3(5, 1, 0), Vector3.right);
+        Play.Bring(s, rightTop, P + new Vector3(5, 1, 0), Vector3.right);
         Assert.Equal(2, s.sc.computeNumNodes(key.transform));
         // The join must not hang on the order of the mappings: the one listed last here makes the
         // last combined candidate fail while earlier ones hold.
@@ -76,7 +69,7 @@ public class JoinTests
         maps.Add(maps[3]);
         maps.RemoveAt(3);
 
-        Bring(s, key, P + new Vector3(1, 1, 0), Vector3.right);
+        Play.Bring(s, key, P + new Vector3(1, 1, 0), Vector3.right);
         // The first check of the contact holds, so on this tie the brought group moves in.
         Assert.Null(leftBottom.transform.parent);
         Assert.Same(leftTop.transform, key.transform.parent);

@@ -94,6 +94,13 @@ static class Play
         Host.Frame();
     }
 
+    /// <summary>Puts the piece 3 units off "to" along "away" (not z), then drags it onto "to" in one move.</summary>
+    public static void Bring(GameScene s, GameObject piece, Vector3 to, Vector3 away)
+    {
+        Place(s, piece, to + away * 3);
+        Drag(s, piece, to);
+    }
+
     /// <summary>
     /// Puts a piece's root at a point: x and y seen from the front, then z seen from the side; the
     /// camera ends in front of the piece again.

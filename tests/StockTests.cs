@@ -9,16 +9,6 @@ public class StockTests
 {
     static readonly Color Green = new Color(0, 1, 0);
 
-    /// <summary>Brings moving's root to still + dir, the last step seen from the side, so that their faces meet.</summary>
-    static void Join(GameScene s, GameObject moving, GameObject still, Vector3 dir)
-    {
-        Vector3 to = still.transform.position + dir;
-        Play.Place(s, moving, to + new Vector3(0, 0, -0.6f));
-        Play.Orbit(37.5f);
-        Play.Drag(s, moving, to);
-        Play.Orbit(-37.5f);
-    }
-
     static bool Under(Transform t, Transform ancestor)
     {
         while (t != null && t != ancestor)
@@ -113,11 +103,11 @@ public class StockTests
         Play.Place(s, a, new Vector3(8, 8, -8));
         GameObject b = Play.Take(s, "Cube");
         colours[1] = GameScene.PieceColor(b);
-        Join(s, b, a, Vector3.up);
+        Play.Bring(s, b, a.transform.position + Vector3.up, Vector3.up);
         GameObject root = MovementController.GetParent(a.transform).gameObject;
         GameObject c = Play.Take(s, "Cube");
         colours[2] = GameScene.PieceColor(c);
-        Join(s, c, root, Vector3.right);
+        Play.Bring(s, c, root.transform.position + Vector3.right, Vector3.right);
         Assert.Equal(2, root.transform.Cast<Transform>().Count(t => t.tag == "Object3D"));
         GameObject d = Play.Take(s, "Cube");
         Color own = GameScene.PieceColor(d);
@@ -216,7 +206,7 @@ public class StockTests
         GameObject a = Play.Take(s, "Cube");
         Play.Place(s, a, new Vector3(8, 8, -8));
         GameObject b = Play.Take(s, "Cube");
-        Join(s, b, a, Vector3.up);
+        Play.Bring(s, b, a.transform.position + Vector3.up, Vector3.up);
         Assert.True(b.transform.parent == a.transform || a.transform.parent == b.transform);
         GameObject p = Play.Take(s, "Piramide");
         Play.Click(s.reset);

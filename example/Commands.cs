@@ -157,33 +157,9 @@ public class Commands
         return k > 0 && float.TryParse(rest.Substring(k + 1), NumberStyles.Float, Inv, out value);
     }
 
-    /// <summary>Live active objects depth-first in hierarchy order.</summary>
-    public static List<GameObject> ActiveObjects()
-    {
-        var all = new List<GameObject>();
-        foreach (GameObject root in Host.Roots)
-        {
-            Walk(root.transform, all);
-        }
-        return all;
-    }
-
-    static void Walk(Transform t, List<GameObject> all)
-    {
-        if (!t.gameObject.activeSelf)
-        {
-            return;
-        }
-        all.Add(t.gameObject);
-        foreach (Transform child in t)
-        {
-            Walk(child, all);
-        }
-    }
-
     static IEnumerable<T> Active<T>() where T : Component
     {
-        return ActiveObjects().Select(go => go.GetComponent<T>()).Where(c => c != null);
+        return Host.Objects(true).Select(go => go.GetComponent<T>()).Where(c => c != null);
     }
 
     /// <summary>
@@ -192,7 +168,7 @@ public class Commands
     /// </summary>
     public static Selectable FindSelectable(string label, int n = 1)
     {
-        foreach (GameObject go in ActiveObjects())
+        foreach (GameObject go in Host.Objects(true))
         {
             Selectable s = (Selectable)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
             if (s == null)
@@ -233,7 +209,8 @@ public class Commands
         return t != null && t.text != go.name && t.text.Length > 0 ? go.name + " [" + t.text + "]" : go.name;
     }
 
-    static bool Under(Transform t, Transform ancestor)
+    /// <summary>Whether t is ancestor or lies beneath it.</summary>
+    public static bool Under(Transform t, Transform ancestor)
     {
         while (t != null && t != ancestor)
         {
@@ -262,7 +239,7 @@ public class Commands
         var sb = new StringBuilder();
         Camera cam = Camera.main;
         sb.AppendLine("objects:");
-        foreach (GameObject go in ActiveObjects())
+        foreach (GameObject go in Host.Objects(true))
         {
             int depth = 1;
             for (Transform p = go.transform.parent; p != null; p = p.parent)

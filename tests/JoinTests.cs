@@ -21,8 +21,7 @@ public class JoinTests
         Play.Bring(s, b, P + off, Vector3.up);
 
         Assert.Same(a.transform, b.transform.parent);
-        Vector3 gap = b.transform.position - a.transform.position;
-        Assert.True((gap - (reward == "Fountain" ? Vector3.up : Vector3.right)).magnitude < 1e-3f, gap.ToString());
+        Play.Near(reward == "Fountain" ? Vector3.up : Vector3.right, b.transform.position - a.transform.position);
         Assert.Same(a, s.sc.selectedObject);
         Assert.Equal(new Color(0, 0.9f, 0), GameScene.PieceColor(b));
         Assert.Empty(Host.Errors);

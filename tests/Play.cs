@@ -112,4 +112,16 @@ static class Play
         Drag(s, piece, to);
         Orbit(-37.5f);
     }
+
+    /// <summary>Asserts two points lie within a thousandth of each other.</summary>
+    public static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
+    }
+
+    /// <summary>Same rotation: both turn a probe vector alike.</summary>
+    public static void Near(Quaternion expected, Quaternion actual)
+    {
+        Near(expected * new Vector3(1, 2, 3), actual * new Vector3(1, 2, 3));
+    }
 }

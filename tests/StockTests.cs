@@ -9,24 +9,10 @@ public class StockTests
 {
     static readonly Color Green = new Color(0, 1, 0);
 
-    static bool Under(Transform t, Transform ancestor)
-    {
-        while (t != null && t != ancestor)
-        {
-            t = t.parent;
-        }
-        return t != null;
-    }
-
     /// <summary>Whether every face of the piece itself (not of pieces nested in it) has colour c.</summary>
     static bool Painted(GameObject piece, Color c)
     {
         return piece.transform.Cast<Transform>().Where(f => f.tag != "Object3D").All(f => f.GetComponent<Renderer>().material.color == c);
-    }
-
-    static bool Near(Vector3 a, Vector3 b)
-    {
-        return (a - b).magnitude < 1e-3f;
     }
 
     [Fact]
@@ -42,7 +28,7 @@ public class StockTests
             Assert.Equal(target.transform.position, copy.transform.position);
             // Every piece and face of the target is registered once.
             int parts = copy.GetComponentsInChildren<AttributesObject3D>().Length + copy.GetComponentsInChildren<AttributesFigures>().Length;
-            Assert.Equal(parts, s.sc.target_ids.Values.Distinct().Count(go => Under(go.transform, target.transform)));
+            Assert.Equal(parts, s.sc.target_ids.Values.Distinct().Count(go => Commands.Under(go.transform, target.transform)));
             Assert.Equal(4, s.content.transform.childCount);
             string[] names = { "Cube", "TriangularPrism", "PentagonalPrism", "Piramide" };
             for (int i = 0; i < 4; i++)
@@ -136,7 +122,7 @@ public class StockTests
         GameObject a = Play.Take(s, "Cube");
         float z = a.transform.position.z;
         Play.Drag(s, a, new Vector3(6, 10, -3));
-        Assert.True(Near(new Vector3(6, 10, z), a.transform.position));
+        Play.Near(new Vector3(6, 10, z), a.transform.position);
         Assert.Equal(RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezeRotation, a.GetComponent<Rigidbody>().constraints);
 
         // Held at the right edge: the camera pans right (-x here) 5 units a second; the piece stays in the box.
@@ -148,13 +134,13 @@ public class StockTests
         Host.Frames(10);
         Input.SetMouseButton(0, false);
         Host.Frames(56);
-        Assert.True(Near(camera - new Vector3(10 * 5 * Time.deltaTime, 0, 0), s.mainCamera.transform.position));
-        Assert.True(Near(new Vector3(6, 10, z), a.transform.position));
+        Play.Near(camera - new Vector3(10 * 5 * Time.deltaTime, 0, 0), s.mainCamera.transform.position);
+        Play.Near(new Vector3(6, 10, z), a.transform.position);
 
         // Seen from the side it moves in y and z only.
         Play.Orbit(37.5f);
         Play.Drag(s, a, new Vector3(12, 7, -5));
-        Assert.True(Near(new Vector3(6, 7, -5), a.transform.position));
+        Play.Near(new Vector3(6, 7, -5), a.transform.position);
         Assert.Empty(Host.Errors);
     }
 
@@ -169,9 +155,9 @@ public class StockTests
         Assert.True(host.Execute("slide Y 90") && host.Execute("slide Y 60") && host.Execute("slide X 30"));
 
         Quaternion turn = Quaternion.AngleAxis(30, Vector3.right) * Quaternion.AngleAxis(60, Vector3.up);
-        Assert.True(Near(at, a.transform.position));
-        Assert.True(Near(turn * Vector3.right, a.transform.rotation * Vector3.right));
-        Assert.True(Near(turn * Vector3.up, a.transform.rotation * Vector3.up));
+        Play.Near(at, a.transform.position);
+        Play.Near(turn * Vector3.right, a.transform.rotation * Vector3.right);
+        Play.Near(turn * Vector3.up, a.transform.rotation * Vector3.up);
         Assert.Empty(Host.Errors);
     }
 

@@ -9,17 +9,6 @@ public class ToolTests
 {
     static readonly Color Grey = new Color(155 / 255f, 155 / 255f, 155 / 255f, 1);
 
-    static void Near(Vector3 expected, Vector3 actual, float eps = 1e-3f)
-    {
-        Assert.True((expected - actual).magnitude < eps, "expected " + expected + ", got " + actual);
-    }
-
-    /// <summary>Same rotation: both turn a probe vector alike.</summary>
-    static void Near(Quaternion expected, Quaternion actual)
-    {
-        Near(expected * new Vector3(1, 2, 3), actual * new Vector3(1, 2, 3));
-    }
-
     /// <summary>Records GL.wireframe as its camera starts to render.</summary>
     class RenderProbe : MonoBehaviour
     {
@@ -50,18 +39,18 @@ public class ToolTests
         Transform cam = s.mainCamera.transform;
         // Nothing selected: about the scene centre, 15 away, turned 10 * 120 * 0.02 = 24 degrees.
         Play.Orbit(10);
-        Near(GameScene.Centre + Quaternion.Euler(0, 204, 0) * new Vector3(0, 0, -15), cam.position);
+        Play.Near(GameScene.Centre + Quaternion.Euler(0, 204, 0) * new Vector3(0, 0, -15), cam.position);
         GameObject piece = Play.Take(s, "Cube");
         Play.Select(s, piece);
         Play.Orbit(-5);
-        Near(piece.transform.position + Quaternion.Euler(0, 192, 0) * new Vector3(0, 0, -15), cam.position);
-        Near(cam.forward, (piece.transform.position - cam.position).normalized);
+        Play.Near(piece.transform.position + Quaternion.Euler(0, 192, 0) * new Vector3(0, 0, -15), cam.position);
+        Play.Near(cam.forward, (piece.transform.position - cam.position).normalized);
 
         // Within 7 of its target (as an edge pan could put it) the camera goes back to where it was.
         Vector3 before = cam.position;
         cam.position = piece.transform.position + new Vector3(0, 0, 3);
         Host.Frame();
-        Near(before, cam.position);
+        Play.Near(before, cam.position);
 
         // The wheel moves the zoom slider only while the right button is held; the slider sets the view.
         Input.SetAxis("Mouse ScrollWheel", -0.1f);
@@ -209,14 +198,14 @@ public class ToolTests
         j.OnPointerDown(new PointerEventData(null) { position = new Vector2(1410, 120) });
         Assert.Equal(0.5f, j.Horizontal(), 3);
         Assert.Equal(0.3f, j.Vertical(), 3);
-        Near(new Vector3(50, 0, 0), s.joystickKnob.rectTransform.anchoredPosition);
+        Play.Near(new Vector3(50, 0, 0), s.joystickKnob.rectTransform.anchoredPosition);
         // Past the pad, at (1.2, 0.9): brought back onto the unit circle.
         j.OnDrag(new PointerEventData(null) { position = new Vector2(1480, 210) });
         Assert.Equal(0.8f, j.Horizontal(), 3);
         Assert.Equal(0.6f, j.Vertical(), 3);
-        Near(new Vector3(80, 60, 0), s.joystickKnob.rectTransform.anchoredPosition);
+        Play.Near(new Vector3(80, 60, 0), s.joystickKnob.rectTransform.anchoredPosition);
         j.OnPointerUp(new PointerEventData(null));
-        Near(Vector3.zero, s.joystickKnob.rectTransform.anchoredPosition);
+        Play.Near(Vector3.zero, s.joystickKnob.rectTransform.anchoredPosition);
         Assert.Equal(-1, j.Horizontal());
         Assert.Empty(Host.Errors);
     }
@@ -251,13 +240,13 @@ public class ToolTests
         {
             expected = Quaternion.AngleAxis(90, axis) * expected;
         }
-        Near(expected, t.rotation);
+        Play.Near(expected, t.rotation);
         s.gc.X = 0.5f;
         s.gc.Y = 0.5f;
         s.gc.Z = -0.5f;
         s.gc.W = 0.5f;
         s.gc.rotateObject();
-        Near(new Quaternion(0.5f, 0.5f, -0.5f, 0.5f), t.rotation);
+        Play.Near(new Quaternion(0.5f, 0.5f, -0.5f, 0.5f), t.rotation);
         Assert.Empty(Host.Errors);
     }
 }

@@ -37,7 +37,7 @@ namespace UnityEngine
         }
 
         /// <summary>Live objects depth-first in hierarchy order; with activeOnly, inactive subtrees are skipped.</summary>
-        internal static IEnumerable<GameObject> Objects(bool activeOnly)
+        public static IEnumerable<GameObject> Objects(bool activeOnly)
         {
             List<GameObject> all = new List<GameObject>();
             foreach (GameObject r in Roots) Walk(r, activeOnly, all);

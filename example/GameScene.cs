@@ -140,12 +140,14 @@ public class GameScene
         Label(stockButtonPrefab.transform, "type", "type");
         Label(stockButtonPrefab.transform, "count", "0");
         UI("Image", stockButtonPrefab.transform, 0, 0, typeof(Image));
+        ((RectTransform)stockButtonPrefab.transform).sizeDelta = new Vector2(160, 60);
         savedEntryPrefab = UI("Saved Entry", prefabs.transform, 0, 0, typeof(Image), typeof(Button), typeof(AttributesButton));
         var title = Label(savedEntryPrefab.transform, "Title", "");
         title.gameObject.AddComponent<InputField>().textComponent = title;
         Label(savedEntryPrefab.transform, "count", "0");
         UI("Image", savedEntryPrefab.transform, 0, 0, typeof(Image));
         UI("Delete", savedEntryPrefab.transform, 40, 0, typeof(Image), typeof(Button));
+        ((RectTransform)savedEntryPrefab.transform).sizeDelta = new Vector2(160, 60);
     }
 
     /// <summary>Puts an object under the inactive prefab holder, out of the running scene.</summary>
@@ -366,7 +368,8 @@ public class GameScene
         // entry's; the ScrollRect's RectTransform is the centre Up / Down test against.
         var stock = UI("Stock", ui, 80, 300, typeof(Image), typeof(ScrollRect));
         sc.sr = scrollRect = stock.GetComponent<ScrollRect>();
-        content = UI("Content", stock.transform, 0, 0, typeof(ControlButtons), typeof(MoveScrollButtons));
+        content = UI("Content", stock.transform, 0, 0, typeof(ControlButtons), typeof(MoveScrollButtons), typeof(VerticalLayoutGroup));
+        content.GetComponent<VerticalLayoutGroup>().spacing = 10;
         sc.scrollObjects = mc.scrollObjects = content;
         sc.cb = controlButtons = content.GetComponent<ControlButtons>();
         moveScroll = content.GetComponent<MoveScrollButtons>();

@@ -102,24 +102,20 @@ public class ToolTests
     public void UpAndDownScrollTheStockWhileItsEndsAreOffCentre()
     {
         GameScene s = Play.Start("Default");
-        // The entries in a column 60 apart, from the list's centre (y 300) down, as a layout group puts them.
-        for (int i = 0; i < s.content.transform.childCount; i++)
-        {
-            s.content.transform.GetChild(i).localPosition = new Vector3(0, -60 * i, 0);
-        }
+        // The layout puts the four entries 70 apart from the list's centre (y 300) down: the last at 60.
         Transform content = s.content.transform;
-        // The last entry (y 120) rises to the centre: 7 steps, then no more.
-        for (int i = 0; i < 8; i++)
+        // The last entry rises above the centre: 9 steps, then no more.
+        for (int i = 0; i < 10; i++)
         {
             Play.Click(s.up);
         }
-        Assert.Equal(210, content.localPosition.y, 3);
-        // The first entry (y 510) sinks below the centre: 8 steps, then no more.
-        for (int i = 0; i < 9; i++)
+        Assert.Equal(270, content.localPosition.y, 3);
+        // The first entry (y 540) sinks back below the centre: 9 steps, then no more.
+        for (int i = 0; i < 10; i++)
         {
             Play.Click(s.down);
         }
-        Assert.Equal(-30, content.localPosition.y, 3);
+        Assert.Equal(0, content.localPosition.y, 3);
     }
 
     [Fact]
@@ -137,6 +133,8 @@ public class ToolTests
         Play.Click(s.ok);
         Assert.Equal(0, s.savePanelGroup.alpha);
         Button entry = s.StockButton("Tower");
+        // It joins the stock list's column at the foot.
+        Assert.Equal(-310, entry.transform.localPosition.y, 3);
         Sprite snapshot = entry.GetComponentInChildren<Image>().sprite;
         Assert.Equal(s.photoCamera.pixelWidth, snapshot.texture.width);
         Assert.True(copy == null);

@@ -110,6 +110,8 @@ namespace UnityEngine
             Call("Update");
             RunCoroutines(false);
             Call("LateUpdate");
+            foreach (UI.VerticalLayoutGroup g in Objects(true).SelectMany(go => go.components.OfType<UI.VerticalLayoutGroup>()).ToList())
+                if (g.isActiveAndEnabled) g.Layout();
             foreach (Camera cam in Objects(true).Select(go => go.GetComponent<Camera>()).Where(c => c != null && c.enabled).ToList())
             {
                 foreach (MonoBehaviour b in cam.gameObject.components.OfType<MonoBehaviour>().ToList())

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: UI components and events, and the pointer event interfaces. No
-// layout and no drawing.
+// Stand-in for the Unity engine: UI components and events, and the pointer event interfaces. Of
+// layout only a vertical layout group; no drawing.
 using System;
 using System.Collections.Generic;
 
@@ -139,6 +139,28 @@ namespace UnityEngine.UI
     {
         /// <summary>0 is the bottom of the content, 1 the top.</summary>
         public float verticalNormalizedPosition;
+    }
+
+    public sealed class VerticalLayoutGroup : Behaviour
+    {
+        public float spacing;
+
+        /// <summary>As Unity's layout rebuild: the active children in a centred column from this rect's
+        /// top down, each under the one before with spacing between.</summary>
+        internal void Layout()
+        {
+            RectTransform own = (RectTransform)transform;
+            float top = (1 - own.pivot.y) * own.sizeDelta.y;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                RectTransform rt = child as RectTransform;
+                float height = rt == null ? 0 : rt.sizeDelta.y;
+                float pivot = rt == null ? 0.5f : rt.pivot.y;
+                child.localPosition = new Vector3(0, top - (1 - pivot) * height, child.localPosition.z);
+                top -= height + spacing;
+            }
+        }
     }
 }
 

@@ -151,14 +151,11 @@ namespace UnityEngine.UI
         {
             RectTransform own = (RectTransform)transform;
             float top = (1 - own.pivot.y) * own.sizeDelta.y;
-            foreach (Transform child in transform)
+            foreach (RectTransform child in transform)
             {
                 if (!child.gameObject.activeSelf) continue;
-                RectTransform rt = child as RectTransform;
-                float height = rt == null ? 0 : rt.sizeDelta.y;
-                float pivot = rt == null ? 0.5f : rt.pivot.y;
-                child.localPosition = new Vector3(0, top - (1 - pivot) * height, child.localPosition.z);
-                top -= height + spacing;
+                child.localPosition = new Vector3(0, top - (1 - child.pivot.y) * child.sizeDelta.y, child.localPosition.z);
+                top -= child.sizeDelta.y + spacing;
             }
         }
     }

@@ -114,7 +114,7 @@ public class FaceCollisionController : MonoBehaviour {
 
                             //normalizar principal y adjacente
                             //relacionar
-                            related = other.gameObject;
+                            script2.related = other.gameObject;
                             script1.related = script2.gameObject;
                             Transform aux_father = other.transform.parent;
                             Transform otherGrandfather = aux_father.parent;

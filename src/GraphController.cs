@@ -604,13 +604,13 @@ public class GraphController : MonoBehaviour
                 if(direction[i].magnitude > 0.1)
                 {
                     // The first usable axis becomes the primary pair: axis2_user for the player's
-                    // object and axis2 for the target.
+                    // object and axis2 for the target. The next axis not parallel to it is the second.
                     if(axis2_user.magnitude < 0.1)
                     {
                         axis2_user = direction[i];
                         axis2 = direction2[i];
                         
-                    }else if(Vector3.Cross(axis2, finalAngle).magnitude < 0.1)
+                    }else if(Vector3.Cross(axis2, direction2[i]).magnitude > 0.1)
                     {
                         objExtrem[0] = allEssentialPoints[2*i];
                         objExtrem[1] = allEssentialPoints[2*i + 1];

@@ -6,6 +6,7 @@ public class JoystickOnlyAndroid : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		isAndroid = Application.platform == RuntimePlatform.Android;
 		// The whole joystick object is removed unless isAndroid is true.
 		if (!isAndroid) {
 			DestroyObject(this.gameObject);

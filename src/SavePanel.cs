@@ -99,6 +99,8 @@ public class SavePanel : MonoBehaviour {
     public void cancelSavePanel()
     {
         panel.alpha = 0;
+        Destroy(objectCreated);
+        cam2.GetComponent<Camera>().enabled = false;
     }
 
 }

@@ -384,9 +384,9 @@ public class SceneController : MonoBehaviour {
                 // The counter on the clicked button is used only to decide whether to spawn and
                 // whether to disable the button; the decremented value is not written back here.
                 int actual = int.Parse(texts[1].text);
-                if (actual > 0)
+                // The stock is taken only when a piece was put in play.
+                if (actual > 0 && showPreviews(gameObject))
                 {
-                    showPreviews(gameObject);
                     actual--;
 
                     // The stock is lowered by every basic piece inside the spawned object, so a
@@ -421,11 +421,11 @@ public class SceneController : MonoBehaviour {
         return (float) ran.NextDouble() * (maximum - minimum) + minimum;
     }
 
-    public void showPreviews(GameObject figuraPreview)
+    public bool showPreviews(GameObject figuraPreview)
     {
         if (finishPanel.activeSelf)
         {
-            return;
+            return false;
         }
         float x, y, z;
         float size = 1;
@@ -437,7 +437,7 @@ public class SceneController : MonoBehaviour {
             size = 2;
         }
         // Tries up to 1000 random points in the box x,y in [0.5,16.4], z in [-16.4,-0.5] until no
-        // collider overlaps; if none is free the spawn is dropped quietly.
+        // collider overlaps; if none is free the spawn is dropped and false returned.
         do
         {
             iter++;
@@ -447,7 +447,7 @@ public class SceneController : MonoBehaviour {
         } while (Physics.OverlapSphere(new Vector3(x, y, z), size).Length > 0 && iter < 1000);
         if (iter >= 1000)
         {
-            return;
+            return false;
         }
         GameObject go = Instantiate(figuraPreview, new Vector3(x, y, z), Quaternion.identity) as GameObject;
         // Saved templates are stored inactive, so clones made from them must be activated.
@@ -470,6 +470,7 @@ public class SceneController : MonoBehaviour {
         }
         updateMap(go, figuraPreview);
         reset.interactable = true;
+        return true;
     }
 
     private void paintObject(Transform go)
@@ -941,6 +942,8 @@ public class SceneController : MonoBehaviour {
             b.GetComponent<AttributesButton>().setCapacity(changedValues);
         }
         objects = new List<GameObject>();
+        selectedObject = null;
+        previousColors = new List<Color>();
     }
 
     /// <summary>
@@ -1097,6 +1100,11 @@ public class SceneController : MonoBehaviour {
             // sign -1 gives "7".
             texts[1].text = "" + (int.Parse(texts[1].text) + sign * news[i]);
             changedValues[i] = int.Parse(texts[1].text);
+            // A counter back above 0 turns its button on again.
+            if (changedValues[i] > 0)
+            {
+                b.interactable = true;
+            }
             i++;
         }
         return changedValues;

@@ -52,6 +52,11 @@ public class StockTests
         Play.Select(s, a);
         Play.Click(s.save);
         Assert.Equal(9, s.StockCount("Untitled"));
+        // With the finish panel open nothing is put in play, so nothing is taken.
+        Play.Click(s.ready);
+        Play.Click(s.StockButton("Cube"));
+        Assert.True(s.sc.objects.Count == 1 && s.StockCount("Cube") == 9);
+        Play.Click(s.retry);
         Play.Take(s, "Cube");
         Assert.Equal(8, s.StockCount("Untitled"));
         for (int i = 0; i < 8; i++)
@@ -73,6 +78,11 @@ public class StockTests
             Assert.True(i == 0 || Painted(s.sc.objects[i], colours[i]));
             Assert.All(s.sc.objects.Take(i), o => Assert.True((o.transform.position - p).magnitude > 1.7f));
         }
+        // A piece put back turns the button on again.
+        Play.Select(s, a);
+        Play.Click(s.delete);
+        Play.Click(s.destroyYes);
+        Assert.True(s.StockCount("Cube") == 1 && s.StockButton("Cube").IsInteractable());
         Assert.Empty(Host.Errors);
     }
 

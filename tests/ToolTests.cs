@@ -187,8 +187,9 @@ public class ToolTests
 
         // On Android the joystick stays.
         s = GameScene.Build("Default");
-        s.joystick.GetComponent<JoystickOnlyAndroid>().enabled = false;
+        Application.platform = RuntimePlatform.Android;
         Host.Frame();
+        Assert.True(s.joystick != null);
         VirtualJoystick j = s.virtualJoystick;
         Input.SetAxis("Horizontal", -1);
         Input.SetAxis("Vertical", 0.3f);

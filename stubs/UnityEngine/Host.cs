@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host's loop (one call per frame), time, input, screen,
+// Stand-in for the Unity engine: the host's loop (one call per frame), time, input, screen, platform,
 // logging, resources and scene loading.
 using System;
 using System.Collections.Generic;
@@ -32,6 +32,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.width = 1480;
             Screen.height = 740;
+            Application.platform = RuntimePlatform.LinuxPlayer;
             GL.wireframe = false;
             SceneManagement.SceneManager.loadedSceneIndex = -1;
         }
@@ -234,6 +235,14 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1480;
         public static int height { get; set; } = 740;
+    }
+
+    public enum RuntimePlatform { LinuxPlayer, Android }
+
+    /// <summary>platform: the device the host runs on, which the host may set.</summary>
+    public static class Application
+    {
+        public static RuntimePlatform platform { get; set; }
     }
 
     public static class Debug

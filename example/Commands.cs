@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// The host's command line, one command a line, against a GameScene (see SCENE.md). Every command
+/// The host's command line, one command a line, against a GameScene. Every command
 /// but `show` and `frames N` is followed by one frame; a command that fails prints an error line
 /// and runs no frame.
 /// </summary>

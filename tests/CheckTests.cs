@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 9 and 10: saved assemblies, and checking the result.</summary>
+/// <summary>Saved assemblies, and checking the result.</summary>
 public class CheckTests
 {
     static readonly Vector3 P = new Vector3(8, 8, -8);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: faces brought together join, snap and nest, or flash red.</summary>
+/// <summary>Faces brought together join, snap and nest, or flash red.</summary>
 public class JoinTests
 {
     static readonly Vector3 P = new Vector3(8, 8, -8);

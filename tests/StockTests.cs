@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 5, 7 and 8 as a player does them: open, take, select, drag, turn, delete, reset.</summary>
+/// <summary>The stock as a player uses it: open, take, select, drag, turn, delete, reset.</summary>
 public class StockTests
 {
     static readonly Color Green = new Color(0, 1, 0);

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11 to 20: toolbar, camera, target view, scroll, save panel, wireframe, progress, joystick, pictures, test rotations.</summary>
+/// <summary>The tools: toolbar, camera, target view, scroll, save panel, wireframe, progress, joystick, pictures, test rotations.</summary>
 public class ToolTests
 {
     static readonly Color Grey = new Color(155 / 255f, 155 / 255f, 155 / 255f, 1);

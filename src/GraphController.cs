@@ -131,8 +131,8 @@ public class GraphController : MonoBehaviour
                         Dictionary<int, int> dict = new Dictionary<int, int>();
                         dict.Add(parent.GetInstanceID(), targetObj.GetComponent("AttributesObject3D").GetInstanceID());
                         dict.Add(This.GetInstanceID(), auxFigure.GetInstanceID());
-                        dict.Add(parent2.GetInstanceID(), ((AttributesObject3D)auxFigure.related.transform.parent.GetComponent("AttributesObject3D")).GetInstanceID());
-                        dict.Add(Other.GetInstanceID(), ((AttributesFigures)auxFigure.related.GetComponent("Attributes" + extraData.tag)).GetInstanceID());
+                        dict.Add(parent2.GetInstanceID(), auxFigure.related.transform.parent.GetComponent("AttributesObject3D").GetInstanceID());
+                        dict.Add(Other.GetInstanceID(), auxFigure.related.GetComponent("Attributes" + extraData.tag).GetInstanceID());
                         validMappings.Add(dict);
                     }
                 }
@@ -217,18 +217,18 @@ public class GraphController : MonoBehaviour
 
                                 if (auxFigure.related.transform.parent != null)
                                 {
-                                    checkAux = checkOptionalMerges(dict2, parent2.transform, Other.GetInstanceID(), parent, auxFigure.related.transform.parent, ((AttributesFigures)auxFigure.related.GetComponent("Attributes" + extraData.tag)).GetInstanceID());
+                                    checkAux = checkOptionalMerges(dict2, parent2.transform, Other.GetInstanceID(), parent, auxFigure.related.transform.parent, auxFigure.related.GetComponent("Attributes" + extraData.tag).GetInstanceID());
                                     if (checkAux)
                                     {
                                         dict2.Add(This.GetInstanceID(), auxFigure.GetInstanceID());
                                         if (!dict2.ContainsKey(parent2.GetInstanceID()))
                                         {
-                                            dict2.Add(parent2.GetInstanceID(), ((AttributesObject3D)auxFigure.related.transform.parent.GetComponent("AttributesObject3D")).GetInstanceID()); // instanceid del objeto al que pertenece la figura en su objetivo
+                                            dict2.Add(parent2.GetInstanceID(), auxFigure.related.transform.parent.GetComponent("AttributesObject3D").GetInstanceID()); // instanceid del objeto al que pertenece la figura en su objetivo
                                         }
-                                        else if(dict2[parent2.GetInstanceID()] == ((AttributesObject3D)auxFigure.related.transform.parent.GetComponent("AttributesObject3D")).GetInstanceID())
+                                        else if(dict2[parent2.GetInstanceID()] == auxFigure.related.transform.parent.GetComponent("AttributesObject3D").GetInstanceID())
                                         {
                                         }
-                                        dict2.Add(Other.GetInstanceID(), ((AttributesFigures)auxFigure.related.GetComponent("Attributes" + extraData.tag)).GetInstanceID());
+                                        dict2.Add(Other.GetInstanceID(), auxFigure.related.GetComponent("Attributes" + extraData.tag).GetInstanceID());
                                         validMappings.Add(dict2);
                                     }
                                 }
@@ -483,7 +483,7 @@ public class GraphController : MonoBehaviour
                                 {
                                     correct = true;
                                     dict.Add(obj2Attributes.GetInstanceID(), faceTarget.GetInstanceID());
-                                    dict.Add(obj1Attributes.GetInstanceID(), ((AttributesFigures)faceTarget.related.GetComponent("Attributes" + obj2Attributes.tag)).GetInstanceID());
+                                    dict.Add(obj1Attributes.GetInstanceID(), faceTarget.related.GetComponent("Attributes" + obj2Attributes.tag).GetInstanceID());
                                     // related is set both ways only when neither face was linked
                                     // before, so existing links are never overwritten.
                                     if(obj1Attributes.related == null && obj2Attributes.related == null)

@@ -49,7 +49,7 @@ public class SavePanel : MonoBehaviour {
 
             //create preview to play later
            
-            GameObject auxGO = (GameObject)Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
+            GameObject auxGO = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
             auxGO.transform.parent = scrollObjects.transform;
 
             Button b = auxGO.GetComponent<Button>();

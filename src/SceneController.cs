@@ -199,7 +199,7 @@ public class SceneController : MonoBehaviour {
         objects = new List<GameObject>();
         cb.deleteChildren();
         Button b;
-        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity) as GameObject;
+        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity);
         go.transform.parent = scrollObjects.transform;
         var rectTransform = go.GetComponent<RectTransform>();
         rectTransform.localScale = new Vector3(.95f, .7f, .95f);
@@ -240,7 +240,7 @@ public class SceneController : MonoBehaviour {
         // <===================================================>
         // TriangularPrism
         // =====================================================>
-        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity) as GameObject;
+        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity);
         go.transform.parent = scrollObjects.transform;
         rectTransform = go.GetComponent<RectTransform>();
         rectTransform.localScale = new Vector3(.95f, .7f, .95f);
@@ -279,7 +279,7 @@ public class SceneController : MonoBehaviour {
         // <===================================================>
         // PENTAGONAL PRISM
         // =====================================================>
-        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity) as GameObject;
+        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity);
         go.transform.parent = scrollObjects.transform;
         rectTransform = go.GetComponent<RectTransform>();
         rectTransform.localScale = new Vector3(.95f, .7f, .95f);
@@ -319,7 +319,7 @@ public class SceneController : MonoBehaviour {
         // <===================================================>
         // PIRAMIDE
         // =====================================================>
-        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity) as GameObject;
+        go = Instantiate(prefabSimple, new Vector3(), Quaternion.identity);
         go.transform.parent = scrollObjects.transform;
         rectTransform = go.GetComponent<RectTransform>();
         rectTransform.localScale = new Vector3(.95f, .7f, .95f);
@@ -449,7 +449,7 @@ public class SceneController : MonoBehaviour {
         {
             return false;
         }
-        GameObject go = Instantiate(figuraPreview, new Vector3(x, y, z), Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(figuraPreview, new Vector3(x, y, z), Quaternion.identity);
         // Saved templates are stored inactive, so clones made from them must be activated.
         if(go.activeInHierarchy == false)
         {
@@ -788,7 +788,7 @@ public class SceneController : MonoBehaviour {
         Vector3 world_position = c.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, c.nearClipPlane + optimalSizeX));
         world_position = new Vector3(world_position.x - position.x, world_position.y - position.y, world_position.z - position.z);
 
-        GameObject objectCreated =  Instantiate(selected.gameObject, world_position, Quaternion.identity) as GameObject;
+        GameObject objectCreated =  Instantiate(selected.gameObject, world_position, Quaternion.identity);
         // The copy inherits the green selection tint, so the stored colours are put back on it.
         undoPaintSelectedObject(objectCreated.transform, 0);
 
@@ -799,7 +799,7 @@ public class SceneController : MonoBehaviour {
             updateMap(objectCreated, selected.gameObject);
         }
 
-        GameObject botonGo = Instantiate(prefab, new Vector3(), Quaternion.identity) as GameObject;
+        GameObject botonGo = Instantiate(prefab, new Vector3(), Quaternion.identity);
         botonGo.transform.parent = scrollObjects.transform;
         RectTransform rectTransform = botonGo.GetComponent<RectTransform>();
         rectTransform.localScale = new Vector3(.95f, .7f, .95f);
@@ -827,7 +827,7 @@ public class SceneController : MonoBehaviour {
         attrB.num_objects = new List<int>(new int[Enum.GetValues(typeof(BasicObjects3D)).Length]);
         for (int k = 0; k < listNewObjects.Count; k++)
         {
-            attrB.num_objects[k] = Convert.ToInt32(listNewObjects[k]);
+            attrB.num_objects[k] = listNewObjects[k];
         }
         complexObjects.Add(b);
         // The capacity of the new button is based on the current stock counters.
@@ -1133,7 +1133,7 @@ public class SceneController : MonoBehaviour {
     }
 
     /* Funciones  auxiliares */
-    public System.Collections.Generic.List<GameObject> GetListPossibleObjects(AttributesObject3D obj)
+    public List<GameObject> GetListPossibleObjects(AttributesObject3D obj)
     {
         if (obj.type == BasicObjects3D.Cube)
         {

@@ -91,7 +91,7 @@ public class FaceCollisionController : MonoBehaviour {
                         float angleParent = Vector3.Angle (vecFather, -vecOther);
                         // Each face must point away from its own shape, on opposite sides of the
                         // contact.
-                        if (Mathf.Abs (Vector3.Angle (vecFather, -vecOther) % 360.0f) < angle) {
+                        if (Mathf.Abs (angleParent % 360.0f) < angle) {
                             sc = (SceneController)GameObject.FindGameObjectWithTag ("SceneController").GetComponent (typeof(SceneController));
                             AttributesObject3D scriptpare1 = (AttributesObject3D)script2.transform.parent.GetComponent ("AttributesObject3D");
                             AttributesObject3D scriptpare2 = (AttributesObject3D)other.transform.parent.GetComponent ("AttributesObject3D");
@@ -123,7 +123,7 @@ public class FaceCollisionController : MonoBehaviour {
                             script2.transform.parent.GetComponent<Rigidbody> ().velocity = Vector3.zero;
                             aux_father.GetComponent<Rigidbody> ().velocity = Vector3.zero;
                             aux_father.GetComponent<Rigidbody> ().constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
-                            script2.gameObject.transform.parent.GetComponent<Rigidbody> ().constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
+                            script2.transform.parent.GetComponent<Rigidbody> ().constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
 
                             Transform parentFather = MovementController.GetParent (script2.transform.parent);
                             Transform parentOther = MovementController.GetParent (aux_father);
@@ -164,7 +164,7 @@ public class FaceCollisionController : MonoBehaviour {
                                 }
                             }
                             // Selects the root of the merged assembly, then checks the goal.
-                            sc.changeSelectedObject (MovementController.GetParent (aux_father.transform).gameObject);
+                            sc.changeSelectedObject (MovementController.GetParent (aux_father).gameObject);
                             sc.checkReadyGame ();
                         } else {
                             if (!(mat.color == colorMainFail) && !(mat.color == colorSecondaryFail) && !(mat.color == colorFail)) {

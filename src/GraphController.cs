@@ -917,11 +917,8 @@ public class GraphController : MonoBehaviour
 
     private Vector3 getDistanceObject(Transform parent)
     {
-        Vector3 distance;
-        distance = new Vector3();
         MovementController mc = gameObject.GetComponent<MovementController>();
-        distance = mc.CalculateCenterObject(parent);
-        return distance;
+        return mc.CalculateCenterObject(parent);
     }
 
     /**

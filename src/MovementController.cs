@@ -143,7 +143,6 @@ public class MovementController : MonoBehaviour
               // p carries the position chosen for the earlier axes, so each later MovePosition
               // keeps those values instead of overwriting them with the old position.
               Vector3 p= parent.position;
-              p= parent.position;
              // Each axis is clamped separately: the piece follows the cursor on x only while the
              // target x stays strictly between 1 and 26, and only when x is not the axis along
              // which the camera sits farthest from the piece, so the piece does not slide toward

@@ -1124,12 +1124,8 @@ public class SceneController : MonoBehaviour {
 
     private Vector3 getDistanceObject(Transform parent)
     {
-        Vector3 center;
-        center = new Vector3();
-        MovementController mv_c;
-        mv_c = gameObject.GetComponent<MovementController>();
-        center = mv_c.CalculateCenterObject(parent);
-        return center;
+        MovementController mv_c = gameObject.GetComponent<MovementController>();
+        return mv_c.CalculateCenterObject(parent);
     }
 
     /* Funciones  auxiliares */

@@ -18,10 +18,8 @@ public class TextChanged : MonoBehaviour {
 
     public void checkText(string b) {
         print(b);
-        string aux = b;
-        
         // OK is enabled only when the text has a character other than whitespace.
-        if (aux.Trim().Length == 0) {
+        if (b.Trim().Length == 0) {
             ok.interactable = false;
         }
         else

@@ -19,8 +19,6 @@ public class fitViewportRect : MonoBehaviour
 
         // The viewport keeps a fixed pixel size and margin from the right edge. At Screen.width
         // 1480, x is 1 − 225.7/1480 ≈ 0.85 and width is 185/1480 ≈ 0.125.
-        Rect testCam = new Rect(0.695f, 0.53f, 0.25f, 0.25f);
-
         float pos = 0.305f * previousWidthPixels;
         float width = 0.25f * previousWidthPixels;
 

@@ -987,13 +987,12 @@ public class SceneController : MonoBehaviour {
             parent = Object;
             List<int> totalPieces = calculateNumObjects2(Object);
             
-            // Indexes 0..3 are read as Cube, TriangularPrism, PentagonalPrism, Pyramide, so the
-            // enum order must stay the same. Only per-type counts are compared here; how the
-            // pieces are joined is checked by the graph controller.
-            if (totalPieces[0] !=  cubesTarget.Count ||
-                totalPieces[1] != triangularPrismsTarget.Count ||
-                totalPieces[2] != pentagonalPrismsTarget.Count ||
-                totalPieces[3] != pyramidesTarget.Count)
+            // Only per-type counts are compared here; how the pieces are joined is checked by the
+            // graph controller.
+            if (totalPieces[(int) BasicObjects3D.Cube] !=  cubesTarget.Count ||
+                totalPieces[(int) BasicObjects3D.TriangularPrism] != triangularPrismsTarget.Count ||
+                totalPieces[(int) BasicObjects3D.PentagonalPrism] != pentagonalPrismsTarget.Count ||
+                totalPieces[(int) BasicObjects3D.Pyramide] != pyramidesTarget.Count)
             {
                 return false;
             }

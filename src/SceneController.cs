@@ -391,7 +391,7 @@ public class SceneController : MonoBehaviour {
 
                     // The stock is lowered by every basic piece inside the spawned object, so a
                     // saved assembly with 2 cubes and 1 pyramid takes 2 and 1 from those counters.
-                    List<int> listNewObjects = calculateNumObjects2(gameObject.transform);
+                    List<int> listNewObjects = calculateNumObjects(gameObject.transform);
                     List<int> changedValues = getAndSetNumBasicObjects(listNewObjects, -1);
 
                     foreach (Button buttonComp in complexObjects)
@@ -822,7 +822,7 @@ public class SceneController : MonoBehaviour {
         Button delete = transformAux.GetComponent<Button>();
         delete.onClick.AddListener(() => deleteButton(botonGo, objectCreated));
 
-        List<int> listNewObjects = calculateNumObjects2(objectCreated.transform);
+        List<int> listNewObjects = calculateNumObjects(objectCreated.transform);
         AttributesButton attrB = b.GetComponent<AttributesButton>();
         attrB.num_objects = new List<int>(new int[Enum.GetValues(typeof(BasicObjects3D)).Length]);
         for (int k = 0; k < listNewObjects.Count; k++)
@@ -845,7 +845,7 @@ public class SceneController : MonoBehaviour {
             
         // Runs after removeObjectRecursively but before Destroy, so the subtree is still there to
         // be counted and its pieces go back to stock.
-        List<int> listNewObjects = calculateNumObjects2(selectedObject.transform);
+        List<int> listNewObjects = calculateNumObjects(selectedObject.transform);
         List<int> changedValues = getAndSetNumBasicObjects(listNewObjects, 1);
 
         foreach (Button b in complexObjects)
@@ -931,7 +931,7 @@ public class SceneController : MonoBehaviour {
         {
             if (obj.transform.parent == null)
             {
-                List<int> listNewObjects = calculateNumObjects2(obj.transform);
+                List<int> listNewObjects = calculateNumObjects(obj.transform);
                 concatenateList(listOldObjects, listNewObjects);
             }
             Destroy(obj);
@@ -985,7 +985,7 @@ public class SceneController : MonoBehaviour {
             // above, so selectedObject must be non-null whenever a root exists.
             Object = selectedObject.transform;
             parent = Object;
-            List<int> totalPieces = calculateNumObjects2(Object);
+            List<int> totalPieces = calculateNumObjects(Object);
             
             // Only per-type counts are compared here; how the pieces are joined is checked by the
             // graph controller.
@@ -1022,7 +1022,7 @@ public class SceneController : MonoBehaviour {
     /// Returns per-type counts indexed by BasicObjects3D for this node plus all nested Object3D
     /// children. Example: a cube holding a pyramid gives [1,0,0,1].
     /// </summary>
-    public List<int> calculateNumObjects2(Transform parent)
+    public List<int> calculateNumObjects(Transform parent)
     {
         List<int> lista = new List<int>(new int[Enum.GetValues(typeof(BasicObjects3D)).Length]);
         AttributesObject3D atr = parent.GetComponent<AttributesObject3D>();
@@ -1059,7 +1059,7 @@ public class SceneController : MonoBehaviour {
         {
             if (child.tag == "Object3D")
             {
-                celemsObjeto = calculateNumObjects2(child);
+                celemsObjeto = calculateNumObjects(child);
                 lista[(int) BasicObjects3D.Cube] += celemsObjeto[(int) BasicObjects3D.Cube];
                 lista[(int) BasicObjects3D.TriangularPrism] += celemsObjeto[(int) BasicObjects3D.TriangularPrism];
                 lista[(int) BasicObjects3D.PentagonalPrism] += celemsObjeto[(int) BasicObjects3D.PentagonalPrism];

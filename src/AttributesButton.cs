@@ -46,7 +46,7 @@ public class AttributesButton : MonoBehaviour {
 
         Button b = this.GetComponent<Button>();
         // The second Text child holds the count; the button works only while cap > 0.
-        b.GetComponentsInChildren<Text>()[1].text = string.Empty + cap;
+        b.GetComponentsInChildren<Text>()[1].text = "" + cap;
         b.interactable = cap > 0;
         
     }

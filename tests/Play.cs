@@ -119,9 +119,10 @@ static class Play
         Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
     }
 
-    /// <summary>Same rotation: both turn a probe vector alike.</summary>
+    /// <summary>Same rotation: both turn right and up alike.</summary>
     public static void Near(Quaternion expected, Quaternion actual)
     {
-        Near(expected * new Vector3(1, 2, 3), actual * new Vector3(1, 2, 3));
+        Near(expected * Vector3.right, actual * Vector3.right);
+        Near(expected * Vector3.up, actual * Vector3.up);
     }
 }

@@ -166,8 +166,7 @@ public class StockTests
 
         Quaternion turn = Quaternion.AngleAxis(30, Vector3.right) * Quaternion.AngleAxis(60, Vector3.up);
         Play.Near(at, a.transform.position);
-        Play.Near(turn * Vector3.right, a.transform.rotation * Vector3.right);
-        Play.Near(turn * Vector3.up, a.transform.rotation * Vector3.up);
+        Play.Near(turn, a.transform.rotation);
         Assert.Empty(Host.Errors);
     }
 
